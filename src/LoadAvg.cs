@@ -26,9 +26,9 @@ public sealed record LoadAvg
         var tasks = Field(3)?.Split('/') ?? [];
         return new LoadAvg
         {
-            Load1        = Uptime.Parse1(Field(0)),
-            Load5        = Uptime.Parse1(Field(1)),
-            Load15       = Uptime.Parse1(Field(2)),
+            Load1        = Uptime.ParseDouble(Field(0)),
+            Load5        = Uptime.ParseDouble(Field(1)),
+            Load15       = Uptime.ParseDouble(Field(2)),
             RunningTasks = ProcText.ParseLong(tasks.Length > 0 ? tasks[0] : null),
             TotalTasks   = ProcText.ParseLong(tasks.Length > 1 ? tasks[1] : null),
             LastPid      = ProcText.ParseLong(Field(4)),

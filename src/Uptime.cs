@@ -25,12 +25,12 @@ public sealed record Uptime
         var parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         return new Uptime
         {
-            UptimeSeconds = Parse1(parts.Length > 0 ? parts[0] : null),
-            IdleSeconds   = Parse1(parts.Length > 1 ? parts[1] : null),
+            UptimeSeconds = ParseDouble(parts.Length > 0 ? parts[0] : null),
+            IdleSeconds   = ParseDouble(parts.Length > 1 ? parts[1] : null),
         };
     }
 
-    internal static double Parse1(string? s) => s is null
+    internal static double ParseDouble(string? s) => s is null
         || !double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? 0 : v;
 
     public override string ToString()
