@@ -46,7 +46,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new MemInfoTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "MemInfo");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.MemInfo);
 
 #pragma warning disable S2479 // Whitespace and control characters in literals should be explicit
         // Same pattern for "CpuInfo"; adding a new kind means adding another block like this with
@@ -62,7 +62,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new CpuInfoTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "CpuInfo");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.CpuInfo);
 
 #pragma warning disable S2479 // Whitespace and control characters in literals should be explicit
         builder.AddSimpleFilesDirectTagBuilder(static b =>
@@ -76,7 +76,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new LoadAvgTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "LoadAvg");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.LoadAvg);
 
 #pragma warning disable S2479 // Whitespace and control characters in literals should be explicit
         builder.AddSimpleFilesDirectTagBuilder(static b =>
@@ -90,7 +90,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new CpuUsageTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "CpuUsage");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.CpuUsage);
 
 #pragma warning disable S2479 // Whitespace and control characters in literals should be explicit
         builder.AddSimpleFilesDirectTagBuilder(static b =>
@@ -104,7 +104,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new NetDevTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "NetDev");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.NetDev);
 
 
         // Uptime is the last kind registered; the builder is returned so calls can be chained.
@@ -119,7 +119,7 @@ public static class LinuxProcInfo_Extensions
                 ) => new UptimeTag(descriptor!, thisChannel, container));
 #pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
-        }, static b => b.TagDescriptor.TagKind == "Uptime");
+        }, static b => b.TagDescriptor.TagKind == LinuxProcNames.Uptime);
 
         return builder;
     }
