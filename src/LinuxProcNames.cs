@@ -1,6 +1,6 @@
 namespace Brabevik.Tags.LinuxFs.ProcInfo;
 
-/// <summary>Well-known <c>/proc</c> UnixFile name constants.</summary>
+/// <summary>Well-known <c>/proc</c> tag kind name constants.</summary>
 public static class LinuxProcNames
 {
     public const string MemInfo  = "MemInfo";
