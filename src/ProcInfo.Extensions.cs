@@ -44,7 +44,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new MemInfoTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.MemInfo);
 
@@ -60,7 +59,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new CpuInfoTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.CpuInfo);
 
@@ -74,7 +72,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new LoadAvgTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.LoadAvg);
 
@@ -88,7 +85,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new CpuUsageTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.CpuUsage);
 
@@ -102,7 +98,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new NetDevTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
 #pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.NetDev);
 
@@ -117,8 +112,6 @@ public static class LinuxProcInfo_Extensions
                     thisChannel,
                     container
                 ) => new UptimeTag(descriptor!, thisChannel, container));
-#pragma warning restore S1333 // Useless semicolons should be removed
-#pragma warning restore S2479 // Whitespace and control characters in literals should be explicit
         }, static b => b.TagDescriptor.TagKind == LinuxProcNames.Uptime);
 
         return builder;
